@@ -1,0 +1,54 @@
+using UnityEngine;
+
+/// <summary>
+/// Like CustomButton1, but the hit collider is a child of the button, so its parent's name is
+/// matched.
+/// </summary>
+public class CustomButton2 : MonoBehaviour {
+	
+	float scale;
+	public Camera guiCamera;
+	// Use this for initialization
+	void Start () {
+		scale = transform.localScale.x;
+	}
+	
+	public void ClickDown(){
+		Debug.Log("CLICK DOWN");
+		// Shrinks less than the other buttons do, to 97 percent.
+		transform.localScale=Vector3.one*scale*0.97f;
+	}
+	public void ClickUp(){
+		transform.localScale=Vector3.one*scale;
+	}
+	// Update is called once per frame
+	void Update () {
+		if (Input.GetButtonDown ("Click")) {
+			
+			Ray ray = guiCamera.ScreenPointToRay (Input.mousePosition);
+			RaycastHit hit;
+			bool aggresive=false;
+			if (Physics.Raycast (ray, out hit)) {
+				
+				// Throws if the hit collider has no parent.
+				GameObject go=hit.collider.gameObject.transform.parent.gameObject;
+				Debug.Log(go.name+" == "+name);
+				if(go.name==name){
+					ClickDown();
+				}
+			}
+		}
+		if(Input.GetButtonUp ("Click")){
+			Ray ray = guiCamera.ScreenPointToRay (Input.mousePosition);
+			RaycastHit hit;
+			bool aggresive=false;
+			if (Physics.Raycast (ray, out hit)) {
+				
+				GameObject go=hit.collider.gameObject.transform.parent.gameObject;
+				if(go.name==name){
+					ClickUp();
+				}
+			}
+		}
+	}
+}

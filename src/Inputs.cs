@@ -1,0 +1,13 @@
+using UnityEngine;
+
+/// <summary>
+/// Stores the last axis values and a time.
+/// </summary>
+class Inputs {
+
+	public float vAxis;
+	public float hAxis;
+	
+	public float lastTime;
+	
+}

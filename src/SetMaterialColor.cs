@@ -1,0 +1,29 @@
+using UnityEngine;
+
+public class SetMaterialColor : MonoBehaviour {
+	
+	public Color color;
+
+	// Use this for initialization
+	void Start () {
+		
+		renderer.material.color = color;
+		
+	}
+
+	void  OnDrawGizmos () {
+		// Copies the material so editing the colour in the editor does not change the shared asset
+		// for other objects.
+		Material tempMat = new Material(renderer.sharedMaterial);
+		
+		tempMat.color = color;
+		
+		renderer.sharedMaterial = tempMat;
+		
+	}
+
+	// Update is called once per frame
+	void Update () {
+		
+	}
+}
