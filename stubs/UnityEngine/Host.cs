@@ -126,7 +126,7 @@ namespace UnityEngine
 			objects.Add(go);
 		}
 
-		static bool InScene(GameObject go) { return !go.destroyed && !go.transform.root.gameObject.prefab; }
+		internal static bool InScene(GameObject go) { return !go.destroyed && !go.transform.root.gameObject.prefab; }
 
 		internal static GameObject Find(string name)
 		{

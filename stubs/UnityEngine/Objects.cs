@@ -84,11 +84,23 @@ namespace UnityEngine
 				return true;
 			}
 		}
-		public bool active { get { return activeSelfValue; } set { activeSelfValue = value; } }
-		public void SetActive(bool value) { activeSelfValue = value; }
+		public bool active { get { return activeSelfValue; } set { SetActive(value); } }
+		public void SetActive(bool value)
+		{
+			activeSelfValue = value;
+			Activated();
+		}
 		public void SetActiveRecursively(bool value)
 		{
 			foreach (Transform t in GetComponentsInChildren<Transform>(true)) t.gameObject.activeSelfValue = value;
+			Activated();
+		}
+
+		/// <summary>Animations set to play automatically start as their object becomes active.</summary>
+		void Activated()
+		{
+			if (activeInHierarchy && Host.InScene(this))
+				foreach (Animation a in GetComponentsInChildren<Animation>(false)) a.AutoPlay();
 		}
 
 		/// <summary>The first active object of that name in the loaded scenes.</summary>
