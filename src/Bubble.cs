@@ -9,6 +9,8 @@ public class Bubble : MonoBehaviour {
 	
 	public void ResetAnimation()
 	{
+		animation["Bubble expand"].time=0;
+		animation.Stop();
 	}
 	
 	public void Expand(int N)

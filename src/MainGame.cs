@@ -786,7 +786,7 @@ bool isOffroad(GameObject car){
 			Color c=groundTexture.GetPixel(x,z);
 			int col0=(int)(c.r*255+0.5f);
 			int col1=(int)(c.g*255+0.5f);
-			int col2=(int)(c.g*255+0.5f);
+			int col2=(int)(c.b*255+0.5f);
 			
 			int col=col0<<16|col1<<8|col2;
 			if(car==cars[YOUR_CAR]){
