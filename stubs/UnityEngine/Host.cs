@@ -11,7 +11,7 @@ namespace UnityEngine
 	{
 		const double FixedStep = 0.02;
 		/// <summary>Game time that each frame adds.</summary>
-		public static double frameTime = 1.0 / 60.0;
+		const double FrameTime = 1.0 / 60.0;
 		/// <summary>Set by Application.Quit: the host's loop ends.</summary>
 		public static bool quit;
 
@@ -61,7 +61,7 @@ namespace UnityEngine
 		/// <summary>Runs one frame of game time.</summary>
 		public static void Frame()
 		{
-			now += frameTime;
+			now += FrameTime;
 			while (fixedNow + FixedStep <= now + 1e-9)
 			{
 				fixedNow += FixedStep;
@@ -72,7 +72,7 @@ namespace UnityEngine
 				Physics.Step((float)FixedStep);
 			}
 			Time.time = (float)now;
-			Time.deltaTime = (float)frameTime;
+			Time.deltaTime = (float)FrameTime;
 			StartPending();
 			Send("Update");
 			RunInvokes();

@@ -65,7 +65,6 @@ namespace UnityEngine
 	public struct RaycastHit
 	{
 		public Collider collider;
-		public Vector3 point;
 		public float distance;
 	}
 
@@ -83,7 +82,7 @@ namespace UnityEngine
 				Bounds b = c.bounds;
 				if (Inside(ray.origin, b)) continue;
 				if (Enter(ray, b, out float d) && d < hit.distance)
-					hit = new RaycastHit { collider = c, distance = d, point = ray.origin + ray.direction * d };
+					hit = new RaycastHit { collider = c, distance = d };
 			}
 			return hit.collider != null;
 		}

@@ -135,7 +135,6 @@ namespace UnityEngine
 
 	public class AudioSource : Component
 	{
-		public AudioClip clip;
 		public bool isPlaying { get; private set; }
 		public void Play() { isPlaying = true; }
 		public void Stop() { isPlaying = false; }
