@@ -2,7 +2,6 @@
 // that the scripts look up by name, reach through their fields, click or need to run. Art is a
 // blank placeholder: a named empty texture or material, a clip with a name and a length, a
 // few-vertex mesh. Cameras that must not see each other's objects stand apart.
-using System;
 using UnityEngine;
 
 public static class Scenes
