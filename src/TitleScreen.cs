@@ -227,7 +227,7 @@ public class TitleScreen : MonoBehaviour {
 		{
 			Application.LoadLevel("ConnectLAN");
 		}
-		if (Input.GetButton("Fire2"))
+		if (Input.GetButtonUp("Fire2"))
 		{
 			Selected(buttons[selectedButton].name);
 			Application.LoadLevel("ChooseCharacter");
