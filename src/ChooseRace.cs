@@ -254,8 +254,10 @@ public class ChooseRace : MonoBehaviour
 		if (Network.isServer) {
 			MasterServer.RegisterHost (ConnectLAN.GAME_NAME, ConnectLAN.roomName, "Game has begun");
 		}
-		// Cup 1 sets no mapSet here and keeps whatever Globals already holds.
 		Globals.cup = cup;
+		if(cup==1){
+			Globals.mapSet=new int[]{18,17,13,12,9,11,10,9,6,8,5,4,3,0,1,2};
+		}
 		if(cup==2){
 			Globals.mapSet=new int[]{7,9,13};
 		}
