@@ -133,8 +133,8 @@ public class ConnectLAN : MonoBehaviour
 			if (GUILayout.Button (flagTexture)) {
 				Globals.multiplayer=true;
 				Debug.Log("Connections="+Network.connections.Length);
-				// The host counts itself plus each connection.
-				Globals.numberOfPlayers=Network.connections.Length+1;
+				// The host counts its players on the device plus each connection.
+				Globals.numberOfPlayers=Network.connections.Length+Globals.playersOnDevice;
 				networkView.RPC("AssignNumberOfPlayers",RPCMode.All,Globals.numberOfPlayers);
 				// The host takes numbers 0 and, with two players on the device, 1. Clients are
 				// numbered after that in connection order.
@@ -150,7 +150,7 @@ public class ConnectLAN : MonoBehaviour
 				Application.LoadLevel(firstLevel);
 			}
 			CenterText("Start Multiplayer Game");
-			CenterText("("+(Network.connections.Length+1)+" players)");
+			CenterText("("+(Network.connections.Length+Globals.playersOnDevice)+" players)");
 		} else if (Network.isClient) {
 			CenterText("Game:"+roomName+"");
 			CenterText("-----------------");
@@ -223,7 +223,7 @@ public class ConnectLAN : MonoBehaviour
 	{
 		Debug.Log ("Player " + playerCount + " connected from " + player.ipAddress + ":" + player.port + " id:" + player.ToString ());
 		// Keeps every peer's player count current as clients join.
-		Globals.numberOfPlayers=Network.connections.Length+1;
+		Globals.numberOfPlayers=Network.connections.Length+Globals.playersOnDevice;
 		networkView.RPC("AssignNumberOfPlayers",RPCMode.All,Globals.numberOfPlayers);
 	}
 
