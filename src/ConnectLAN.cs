@@ -44,6 +44,7 @@ public class ConnectLAN : MonoBehaviour
 		if (GUILayout.Button (flagTexture)) {
 			Globals.multiplayer=false;
 			Network.Disconnect ();
+			MainGame.isClient=false;
 			MasterServer.UnregisterHost();
 			Application.LoadLevel (firstLevel);
 		}
@@ -158,6 +159,7 @@ public class ConnectLAN : MonoBehaviour
 			CenterText("Waiting for Host to start game");
 			if (GUILayout.Button ("Leave Game")) {
 				Network.Disconnect();
+				MainGame.isClient=false;
 			}
 		}
 		if ((!Network.isServer) && (!Network.isClient)) {
