@@ -3,6 +3,7 @@
 using System;
 using System.Collections.Generic;
 using System.Globalization;
+using System.Linq;
 using System.Text;
 using UnityEngine;
 
@@ -12,7 +13,7 @@ public static class Program
 	{
 		Scenes.Register();
 		Host.Load("TitleScreen");
-		Console.WriteLine("Wild animal racing. Commands: frames N, key NAME, button NAME, axis NAME VALUE, click X Y, down X Y, move X Y, up, tilt X, gui NAME, type TEXT, show, gizmos, seed N, quiet, verbose.");
+		Console.WriteLine("Wild animal racing. Commands: frames N, key NAME, button NAME, axis NAME VALUE, click X Y, down X Y, move X Y, up, touch N X Y, lift N, tilt X, gui NAME, type TEXT, show, gizmos, seed N, quiet, verbose.");
 		string line;
 		while (!Host.quit && (line = Console.ReadLine()) != null)
 		{
@@ -67,6 +68,19 @@ public static class Commands
 				Input.SetButton("Click", false);
 				Frames(1);
 				break;
+			case "touch":
+				int finger = int.Parse(words[1]);
+				bool began = !fingers.ContainsKey(finger);
+				fingers[finger] = new Vector2(Number(words[2]), Number(words[3]));
+				Touches(began ? finger : -1);
+				Frames(1);
+				Touches(-1);
+				break;
+			case "lift":
+				fingers.Remove(int.Parse(words[1]));
+				Touches(-1);
+				Frames(1);
+				break;
 			case "tilt": Input.acceleration = new Vector3(Number(words[1]), 0, 0); break;
 			case "gui":
 				GUI.Press(rest);
@@ -84,6 +98,15 @@ public static class Commands
 			default: return "unknown command: " + words[0];
 		}
 		return "";
+	}
+
+	/// <summary>The fingers on the screen, by id, and where each is.</summary>
+	static readonly SortedDictionary<int, Vector2> fingers = new SortedDictionary<int, Vector2>();
+
+	/// <summary>Puts the fingers in Input.touches: the one just gone down Began, the rest Moved.</summary>
+	static void Touches(int began)
+	{
+		Input.touches = fingers.Select(f => new Touch { fingerId = f.Key, position = f.Value, phase = f.Key == began ? TouchPhase.Began : TouchPhase.Moved }).ToArray();
 	}
 
 	static float Number(string s) { return float.Parse(s, CultureInfo.InvariantCulture); }

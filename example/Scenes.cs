@@ -7,6 +7,8 @@ using UnityEngine;
 public static class Scenes
 {
 	static readonly string[] Animals = Globals.animalNames;
+	/// <summary>The animal that each turntable slot gives, in ChooseCharacter's slot order.</summary>
+	static readonly int[] Slots = { Globals.GIRAFFE, Globals.HIPPO, Globals.RHINO, Globals.ZEBRA, Globals.LION, Globals.ELEPHANT };
 	/// <summary>The radius of the one track shape that serves every map; a car holding Horizontal at 1/3 with full Vertical drives it round.</summary>
 	const float Radius = 10;
 
@@ -198,7 +200,7 @@ public static class Scenes
 		for (int i = 0; i < 6; i++)
 		{
 			float a = i * Mathf.PI / 3;
-			GameObject animal = Shown(Obj(Animals[i], choose.turntable, 2 * Mathf.Sin(a), 0, -2 * Mathf.Cos(a)));
+			GameObject animal = Shown(Obj(Animals[Slots[i]], choose.turntable, 2 * Mathf.Sin(a), 0, -2 * Mathf.Cos(a)));
 			Anim(animal, false, "driving", "cheering2");
 			Obj("Bubble", animal);
 			choose.characters[i] = animal;
@@ -214,8 +216,9 @@ public static class Scenes
 		choose.cam1 = Cam("cam1", choose.origin, 0, 2, -6);
 		choose.cam2 = Inactive(Cam("cam2", choose.origin2, 0, 2, -6).gameObject).camera;
 		choose.guiCamera = GuiPlane("GUI", 500, 5, out choose.LeftGUI);
-		choose.guiCamera2 = Inactive(GuiPlane("GUI2", 600, 5, out _).gameObject).camera;
+		choose.guiCamera2 = Inactive(GuiPlane("GUI2", 600, 5, out GameObject left2).gameObject).camera;
 		BackButton(choose.LeftGUI, 1.5f, 3.5f);
+		BackButton(left2, 1.5f, 3.5f);
 		choose.fontTextCam1 = Cam("fontTextCam1", null, 700, 0, -10, 5);
 		choose.fontTextCam2 = Inactive(Cam("fontTextCam2", null, 800, 0, -10, 5).gameObject).camera;
 		choose.titleText = Text("Title", null, 700, 4).gameObject;
