@@ -26,6 +26,7 @@ static class Play
 		Network.Disconnect();
 		MasterServer.UnregisterHost();
 		Globals.multiplayer = false;
+		Globals.playersOnDevice = 1;
 		Globals.playerNumber = 0;
 		Globals.playerNumber2 = 1;
 		MainGame.isClient = false;

@@ -133,7 +133,7 @@ public class RaceTests
 		Play.Run("frames 40");
 		Assert.Equal(Car.ITEMS.NONE, car.item);
 		GameObject bubble = Globals.GetChild(game.cars[Globals.GIRAFFE], "Bubble");
-		Assert.False(bubble.activeSelf);
+		Assert.False(bubble.active);
 		Assert.Null(GameObject.Find("bubbleIcon"));
 		game.ChangeItemIcon(Globals.GIRAFFE, (int)(car.item = Car.ITEMS.BUBBLE));
 		Play.Run("frames 60", "button Fire2", "frames 20");
@@ -158,7 +158,7 @@ public class RaceTests
 		Assert.Equal(Car.MODE.SPINOUT, cars[Globals.HIPPO].mode);
 		game.ChangeItemIcon(Globals.ZEBRA, (int)Car.ITEMS.SPIKES);
 		GameObject spikes = Globals.GetChild(game.cars[Globals.ZEBRA], "Spikes");
-		Assert.True(spikes.activeSelf);
+		Assert.True(spikes.active);
 		cars[Globals.HIPPO].totalScore = 40;
 		game.HitCollectable(spikes, game.cars[Globals.HIPPO]);
 		Assert.Equal(15, cars[Globals.HIPPO].totalScore);
@@ -273,7 +273,7 @@ public class RaceTests
 		game.map[0].GetComponent<GameInfo>().useMapColors = true;
 		foreach (int rgb in new[] { 0x6C5353, 0x5F5F5F, 0x2E2E2E, 0xFFFFFF, 0x000000, 0x6C5399, 0x6C5354, 0x2E5F2E })
 		{
-			game.groundTexture.SetPixel(0, 0, new Color((rgb >> 16) / 255f, (rgb >> 8 & 255) / 255f, (rgb & 255) / 255f));
+			((Color[])Play.Get(game.groundTexture, "pixels"))[0] = new Color((rgb >> 16) / 255f, (rgb >> 8 & 255) / 255f, (rgb & 255) / 255f);
 			bool road = rgb == 0x6C5353 || rgb == 0x5F5F5F || rgb == 0x2E2E2E || rgb == 0xFFFFFF || rgb == 0;
 			Assert.Equal(!road, (bool)Play.Call(game, "isOffroad", game.cars[Globals.GIRAFFE]));
 		}

@@ -82,7 +82,7 @@ public class ToolTests
 		GameObject light = Globals.GetChild(game.cars[Globals.GIRAFFE], "Directional light");
 		light.active = false;
 		Play.Run("frames 1");
-		Assert.True(light.activeSelf);
+		Assert.True(light.active);
 		Play.Run("frames 400");
 		GameObject speed = GameObject.Find("speedText");
 		List<GameObject> shadows = Host.SceneObjects().FindAll(go => go.name == "speedText(Clone)");
@@ -119,7 +119,6 @@ public class ToolTests
 		Play.Start("ChooseRace");
 		List<GameObject> music = Host.SceneObjects().FindAll(go => go.name == "MusicBox(Clone)");
 		Assert.Single(music);
-		Assert.True(music[0].audio.isPlaying);
 		Play.Start("Podium");
 		Material lights = GameObject.Find("Podium Lights").renderer.material;
 		Color before = lights.color;

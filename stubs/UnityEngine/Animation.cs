@@ -32,7 +32,7 @@ namespace UnityEngine
 		internal AnimationState Copy() { return (AnimationState)MemberwiseClone(); }
 		public float normalizedTime { get { return time / clip.length; } set { time = value * clip.length; } }
 		/// <summary>Clip lengths per second.</summary>
-		public float normalizedSpeed { get { return speed / clip.length; } set { speed = value * clip.length; } }
+		public float normalizedSpeed { set { speed = value * clip.length; } }
 	}
 
 	public class Animation : Component

@@ -68,8 +68,8 @@ namespace UnityEngine
 
 	public static class Screen
 	{
-		public static int width { get; set; } = 1024;
-		public static int height { get; set; } = 768;
+		public static int width { get; } = 1024;
+		public static int height { get; } = 768;
 		public static ScreenOrientation orientation { get; set; } = ScreenOrientation.Landscape;
 	}
 }

@@ -21,10 +21,6 @@ namespace UnityEngine
 		internal int id;
 		public string ipAddress { get { return System.Net.IPAddress.Loopback.ToString(); } }
 		public int port { get { return Network.port; } }
-		public static bool operator ==(NetworkPlayer a, NetworkPlayer b) { return a.id == b.id; }
-		public static bool operator !=(NetworkPlayer a, NetworkPlayer b) { return a.id != b.id; }
-		public override bool Equals(object o) { return o is NetworkPlayer p && p.id == id; }
-		public override int GetHashCode() { return id; }
 		public override string ToString() { return id.ToString(); }
 	}
 
@@ -90,7 +86,7 @@ namespace UnityEngine
 
 		public void RPC(string name, NetworkPlayer target, params object[] args)
 		{
-			if (Started(name) && target == Network.player) Call(name, args);
+			if (Started(name) && target.id == Network.player.id) Call(name, args);
 		}
 
 		static bool Started(string name)

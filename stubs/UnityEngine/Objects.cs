@@ -73,7 +73,6 @@ namespace UnityEngine
 
 		public Transform transform { get { return ownTransform; } }
 		public GameObject gameObject { get { return this; } }
-		public bool activeSelf { get { return activeSelfValue; } }
 		/// <summary>True when it and all its parents are active; only then do its scripts run.</summary>
 		public bool activeInHierarchy
 		{
@@ -165,8 +164,6 @@ namespace UnityEngine
 		public AudioSource audio { get { return owner.audio; } }
 		public Animation animation { get { return owner.animation; } }
 		public Camera camera { get { return owner.camera; } }
-		public Rigidbody rigidbody { get { return owner.rigidbody; } }
-		public Collider collider { get { return owner.collider; } }
 		public NetworkView networkView { get { return owner.networkView; } }
 
 		/// <summary>A new instance for a copied object; references into the copy are fixed later.</summary>

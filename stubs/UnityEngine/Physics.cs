@@ -1,6 +1,6 @@
 // Stand-in for the game engine (not the engine itself): plain physics, not a physics engine.
 // Bodies move by their velocity under gravity and forces, rest on top of static solid colliders,
-// and report when they start to touch triggers; rays hit the nearest collider's bounds.
+// and report when their turned boxes start to touch triggers; rays hit the nearest collider's bounds.
 using System;
 using System.Collections.Generic;
 
@@ -13,7 +13,6 @@ namespace UnityEngine
 		public float mass = 1;
 		public bool isKinematic;
 		public bool detectCollisions = true;
-		public bool useGravity = true;
 		public Vector3 centerOfMass;
 		internal Vector3 force, torque;
 
@@ -25,8 +24,10 @@ namespace UnityEngine
 	public abstract class Collider : Component
 	{
 		public bool isTrigger;
-		/// <summary>The box in the world that this collider fills.</summary>
-		public abstract Bounds bounds { get; }
+		/// <summary>The box that this collider fills in its own space; min above max when it fills none.</summary>
+		internal abstract Bounds box { get; }
+		/// <summary>The box in the world, along the world's axes, that holds this collider.</summary>
+		public Bounds bounds { get { return box.min.x > box.max.x ? box : box.Transformed(transform.localToWorldMatrix); } }
 
 		internal Rigidbody attachedRigidbody
 		{
@@ -43,22 +44,15 @@ namespace UnityEngine
 	{
 		public Vector3 center;
 		public Vector3 size = Vector3.one;
-		public override Bounds bounds
-		{
-			get { return new Bounds { min = center - size * 0.5f, max = center + size * 0.5f }.Transformed(transform.localToWorldMatrix); }
-		}
+		internal override Bounds box { get { return new Bounds { min = center - size * 0.5f, max = center + size * 0.5f }; } }
 	}
 
 	public class MeshCollider : Collider
 	{
 		public Mesh sharedMesh;
-		public override Bounds bounds
+		internal override Bounds box
 		{
-			get
-			{
-				if (sharedMesh == null || sharedMesh.vertices.Length == 0) return new Bounds { min = Vector3.one, max = Vector3.zero };
-				return sharedMesh.bounds.Transformed(transform.localToWorldMatrix);
-			}
+			get { return sharedMesh == null || sharedMesh.vertices.Length == 0 ? new Bounds { min = Vector3.one, max = Vector3.zero } : sharedMesh.bounds; }
 		}
 	}
 
@@ -114,22 +108,49 @@ namespace UnityEngine
 			return near <= far;
 		}
 
-		static bool Overlap(Bounds a, Bounds b)
+		/// <summary>
+		/// Whether two colliders' boxes meet, each turned with its own transform: no axis of either
+		/// box, nor a cross of one of each, keeps them apart.
+		/// </summary>
+		static bool Touch(Collider a, Collider b)
 		{
-			return a.min.x < b.max.x && a.max.x > b.min.x && a.min.y < b.max.y && a.max.y > b.min.y && a.min.z < b.max.z && a.max.z > b.min.z;
+			Vector3[] p = Turned(a), q = Turned(b);
+			if (p == null || q == null) return false;
+			List<Vector3> axes = new List<Vector3> { p[4], p[5], p[6], q[4], q[5], q[6] };
+			for (int i = 4; i < 7; i++)
+				for (int j = 4; j < 7; j++) axes.Add(Vector3.Cross(p[i], q[j]));
+			foreach (Vector3 axis in axes)
+			{
+				if (axis.sqrMagnitude < 1e-12f) continue;
+				float reach = 0;
+				for (int i = 1; i < 4; i++) reach += MathF.Abs(Vector3.Dot(p[i], axis)) + MathF.Abs(Vector3.Dot(q[i], axis));
+				if (MathF.Abs(Vector3.Dot(q[0] - p[0], axis)) >= reach) return false;
+			}
+			return true;
 		}
 
-		/// <summary>One fixed step: move the bodies, rest them on solid ground, report new trigger contacts.</summary>
+		/// <summary>A collider's box in the world: its centre, its three half sides, then its three axes.</summary>
+		static Vector3[] Turned(Collider c)
+		{
+			Bounds b = c.box;
+			if (b.min.x > b.max.x) return null;
+			Matrix4x4 m = c.transform.localToWorldMatrix;
+			Vector3 half = (b.max - b.min) * 0.5f;
+			Vector3 x = m.MultiplyVector(Vector3.right), y = m.MultiplyVector(Vector3.up), z = m.MultiplyVector(Vector3.forward);
+			return new[] { m.MultiplyPoint3x4(b.center), x * half.x, y * half.y, z * half.z, x, y, z };
+		}
+
+		/// <summary>One fixed step: move the bodies, rest them on solid ground, then report new trigger contacts.</summary>
 		internal static void Step(float dt)
 		{
 			List<Collider> colliders = Host.Active<Collider>();
-			HashSet<(Collider, Collider)> now = new HashSet<(Collider, Collider)>();
-			foreach (Rigidbody body in Host.Active<Rigidbody>())
+			List<Rigidbody> bodies = Host.Active<Rigidbody>();
+			foreach (Rigidbody body in bodies)
 			{
-				Collider own = body.collider;
+				Collider own = body.gameObject.collider;
 				if (!body.isKinematic)
 				{
-					body.velocity += ((body.useGravity ? gravity : Vector3.zero) + body.force / body.mass) * dt;
+					body.velocity += (gravity + body.force / body.mass) * dt;
 					body.angularVelocity += body.torque / body.mass * dt;
 					body.transform.position += body.velocity * dt;
 					float turn = body.angularVelocity.magnitude * dt;
@@ -137,11 +158,16 @@ namespace UnityEngine
 					if (own != null) Rest(body, own, colliders);
 				}
 				body.force = body.torque = Vector3.zero;
+			}
+			HashSet<(Collider, Collider)> now = new HashSet<(Collider, Collider)>();
+			foreach (Rigidbody body in bodies)
+			{
+				Collider own = body.gameObject.collider;
 				if (own == null || !body.detectCollisions) continue;
 				foreach (Collider trigger in colliders)
 				{
 					if (!trigger.isTrigger || trigger == own || IsPartOf(trigger.transform, body.transform)) continue;
-					if (!Overlap(own.bounds, trigger.bounds)) continue;
+					if (!Touch(own, trigger)) continue;
 					now.Add((own, trigger));
 					if (touching.Contains((own, trigger))) continue;
 					foreach (Component c in trigger.gameObject.components.ToArray())

@@ -10,7 +10,6 @@ namespace UnityEngine
 		public Rect rect = new Rect(0, 0, 1, 1);
 		public bool orthographic;
 		public float orthographicSize = 5;
-		public float fieldOfView = 60;
 
 		/// <summary>The active camera tagged MainCamera.</summary>
 		public static Camera main { get { return Host.MainCamera(); } }
@@ -22,7 +21,7 @@ namespace UnityEngine
 			py = rect.y * Screen.height;
 			pw = rect.width * Screen.width;
 			ph = rect.height * Screen.height;
-			halfHeight = orthographic ? orthographicSize : System.MathF.Tan(fieldOfView * 0.5f * Mathf.Deg2Rad);
+			halfHeight = orthographic ? orthographicSize : System.MathF.Tan(30 * Mathf.Deg2Rad); // a perspective camera sees 60 degrees high
 		}
 
 		/// <summary>A ray from a screen point in pixels, through this camera's part of the screen.</summary>
@@ -64,7 +63,6 @@ namespace UnityEngine
 
 		int Index(int x, int y) { return (((y % height) + height) % height) * width + ((x % width) + width) % width; }
 		public Color GetPixel(int x, int y) { return pixels[Index(x, y)]; }
-		public void SetPixel(int x, int y, Color color) { pixels[Index(x, y)] = color; }
 	}
 
 	public class Material : Object
@@ -135,9 +133,8 @@ namespace UnityEngine
 
 	public class AudioSource : Component
 	{
-		public bool isPlaying { get; private set; }
-		public void Play() { isPlaying = true; }
-		public void Stop() { isPlaying = false; }
+		public void Play() { }
+		public void Stop() { }
 		public void PlayOneShot(AudioClip clip) { }
 		public void PlayOneShot(AudioClip clip, float volumeScale) { }
 	}
