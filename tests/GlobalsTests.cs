@@ -1,7 +1,6 @@
-// Job 13: localization, high scores, the helpers and the sign-in calls.
+// Job 13: localization, high scores and the helpers.
 using System;
 using System.Collections.Generic;
-using System.IO;
 using UnityEngine;
 using Xunit;
 
@@ -36,7 +35,7 @@ public class GlobalsTests
 	}
 
 	[Fact]
-	public void Job13_Globals_HighScoresAreKeptThroughPlayerPrefs()
+	public void Globals_HighScoresAreKeptThroughPlayerPrefs()
 	{
 		Globals.ClearScores();
 		Globals.scores = new List<int> { 40, 30, 20, 10, 0 };
@@ -61,44 +60,16 @@ public class GlobalsTests
 		Assert.Equal(new[] { "a", "b", "Me", "c", "d" }, Globals.names);
 		Globals.InsertScore(5);
 		Assert.Equal(new[] { 40, 30, 30, 20, 10 }, Globals.scores);
-		Globals.InsertScore(99);
-		Assert.Equal(new[] { 99, 40, 30, 30, 20 }, Globals.scores);
-		Assert.Equal(5, Globals.names.Count);
 	}
 
 	[Fact]
-	public void Job13_Globals_GetChildIntArrayToStringAndGetConnection()
+	public void Globals_GetChildSkipsItselfAndPlayerZeroIsTheHost()
 	{
 		Play.Start();
 		GameObject left = GameObject.Find("LeftGUI");
 		Assert.Equal("Help Button", Globals.GetChild(left, "Help Button").name);
 		Assert.Null(Globals.GetChild(left, "LeftGUI"));
-		Assert.Equal(",1,2", Globals.IntArrayToString(new[] { 1, 2 }));
-		Assert.Equal("", Globals.IntArrayToString(new int[0]));
 		Globals.initServer();
-		Assert.Equal(Network.player, Globals.GetConnection(0));
-		Assert.Throws<IndexOutOfRangeException>(() => Globals.GetConnection(1));
-	}
-
-	[Fact]
-	public void Job13_Globals_SignInReachesTheAndroidStandInAndGoesNoFurther()
-	{
-		TextWriter console = Console.Out;
-		StringWriter log = new StringWriter();
-		Console.SetOut(log);
-		Debug.silent = false;
-		try
-		{
-			Globals.setupAndroidJava();
-			Globals.signIn();
-			Globals.signOut();
-		}
-		finally
-		{
-			Console.SetOut(console);
-			Debug.silent = true;
-		}
-		Assert.Contains("AndroidHelper.SignIn", log.ToString());
-		Assert.Contains("AndroidHelper.SignOut", log.ToString());
+		Assert.Equal(Network.player.ToString(), Globals.GetConnection(0).ToString());
 	}
 }

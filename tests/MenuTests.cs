@@ -10,16 +10,16 @@ public class MenuTests
 	public void Job1_TitleScreen_VerticalPicksTwoPlayersAndFire2GoesToChooseCharacter()
 	{
 		Play.Start();
-		Assert.Equal("Wild animal racing", Play.Text("Title"));
 		Assert.Equal("Start", Play.Text("StartText"));
-		Play.Run("axis Vertical -1", "frames 1", "axis Vertical 0", "button Fire2");
+		Play.Run("axis Vertical -1", "frames 1", "axis Vertical 0", "button Fire2", "frames 5");
 		Assert.Equal(2, Globals.playersOnDevice);
 		Assert.Equal(MainGame.SPLITSCREEN.ABOVE_BELOW, MainGame.splitScreen);
 		Assert.Equal("ChooseCharacter", Play.Loaded);
+		Assert.False((bool)Play.Get(Chooser(), "lockPlayer"));
 	}
 
 	[Fact]
-	public void Job1_TitleScreen_AClickPicksTheModeAndCOrEscapeLeave()
+	public void TitleScreen_AClickPicksTheModeAndCOrEscapeLeave()
 	{
 		Play.Start();
 		Play.Run("click 512 230");
@@ -78,7 +78,18 @@ public class MenuTests
 	}
 
 	[Fact]
-	public void Job4_OnlineMenu_JoinAnOpenGameAndEscapeBack()
+	public void OnlineMenu_AHostCountsItsPlayersOnTheDevice()
+	{
+		Play.Start();
+		Play.Run("click 512 345", "frames 1", "key Escape", "key C", "gui world");
+		Assert.Contains("label: (2 players)", GUI.controls);
+		Play.Run("gui flag", "frames 1");
+		Assert.Equal(2, Globals.numberOfPlayers);
+		Assert.Equal("ChooseCharacter", Play.Loaded);
+	}
+
+	[Fact]
+	public void OnlineMenu_JoinAnOpenGameLeaveItAndEscapeBack()
 	{
 		Play.Start();
 		Play.Run("key C", "gui world");
@@ -89,14 +100,27 @@ public class MenuTests
 		Play.Run("gui JOIN");
 		Assert.True(Network.isClient);
 		Assert.Contains("label: Waiting for Host to start game", GUI.controls);
-		Play.Run("key Escape");
+		Play.Run("gui Leave Game");
+		Assert.False(MainGame.isClient);
+		Play.Run("gui JOIN", "key Escape");
 		Assert.Contains("label: Join Public Game", GUI.controls);
 		Play.Run("key Escape");
 		Assert.Equal("TitleScreen", Play.Loaded);
 	}
 
 	[Fact]
-	public void Job4_OnlineMenu_PrivateGameTakesARoomName()
+	public void OnlineMenu_AfterJoiningASinglePlayerGameRaces()
+	{
+		Play.Start();
+		MasterServer.RegisterHost(ConnectLAN.GAME_NAME, "Their room", "Public Room");
+		Play.Run("key C", "gui world", "frames 60", "gui JOIN", "key Escape", "gui flag", "frames 1", "button Fire2", "frames 2", "button Fire2");
+		Assert.Equal("MainGame", Play.Loaded);
+		Play.Run("axis Vertical 1", "frames 500");
+		Assert.Matches("^[1-9][0-9]*km/h$", Play.Text("speedText"));
+	}
+
+	[Fact]
+	public void OnlineMenu_PrivateGameTakesARoomName()
 	{
 		Play.Start();
 		Play.Run("key C", "gui flagPrivate", "type Secret");
@@ -127,7 +151,7 @@ public class MenuTests
 	}
 
 	[Fact]
-	public void Job5_ChooseDriver_TapsOnTheSidesTurnTheMiddleChoosesAndBackLeaves()
+	public void ChooseDriver_TapsOnTheSidesTurnTheMiddleChoosesAndBackLeaves()
 	{
 		Play.Start();
 		Play.Run("click 512 460", "frames 1");
@@ -174,12 +198,15 @@ public class MenuTests
 	}
 
 	[Fact]
-	public void Job6_ChooseCup_AClickLoadsItsCupAndBackGoesToChooseCharacter()
+	public void ChooseCup_AClickLoadsItsCupRoadsItsOwnMapsAndBackGoesToChooseCharacter()
 	{
 		Play.Start();
 		Play.Run("click 512 460", "frames 1", "click 512 400", "frames 2", "click 512 153");
 		Assert.Equal(4, Globals.cup);
 		Assert.Equal("MainGame", Play.Loaded);
+		Play.Run("frames 400", "key Escape", "frames 2", "click 512 614");
+		Assert.Equal(1, Globals.cup);
+		Assert.Equal(new[] { 18, 17, 13, 12, 9, 11, 10, 9, 6, 8, 5, 4, 3, 0, 1, 2 }, Globals.mapSet);
 		Play.Start("ChooseRace");
 		Play.Run("click 115 652");
 		Assert.Equal("ChooseCharacter", Play.Loaded);

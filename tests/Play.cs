@@ -12,11 +12,16 @@ static class Play
 {
 	const BindingFlags Any = BindingFlags.Public | BindingFlags.NonPublic | BindingFlags.Instance | BindingFlags.Static;
 
-	static Play()
+	/// <summary>Before any test: high scores go to a file of this run's own, never the user's.</summary>
+	[System.Runtime.CompilerServices.ModuleInitializer]
+	internal static void OwnPlayerPrefs()
 	{
-		Environment.SetEnvironmentVariable("PLAYERPREFS_FILE", Path.Combine(Path.GetTempPath(), "wild-animal-racing-tests.prefs"));
-		Scenes.Register();
+		string file = Path.Combine(Path.GetTempPath(), "wild-animal-racing-tests-" + Environment.ProcessId + ".prefs");
+		Environment.SetEnvironmentVariable("PLAYERPREFS_FILE", file);
+		AppDomain.CurrentDomain.ProcessExit += (sender, e) => File.Delete(file);
 	}
+
+	static Play() { Scenes.Register(); }
 
 	/// <summary>Starts the game afresh in a scene and lets the title's fade-in pass.</summary>
 	public static void Start(string scene = "TitleScreen")

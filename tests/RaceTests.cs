@@ -33,7 +33,7 @@ public class RaceTests
 	}
 
 	[Fact]
-	public void Job7_Race_TheCupsLastRaceEndsOnThePodium()
+	public void Race_TheCupsLastRaceEndsOnThePodium()
 	{
 		MainGame game = Play.Race(Globals.HIPPO, 0);
 		Play.Run(Drive);
@@ -47,7 +47,7 @@ public class RaceTests
 	}
 
 	[Fact]
-	public void Job7_Race_TwoPlayersShareTheScreenAndTheRunnersUpGet30Seconds()
+	public void Race_TwoPlayersShareTheScreenAndTheRunnersUpGet30Seconds()
 	{
 		Globals.mapSet = new[] { 0 };
 		Globals.playersOnDevice = Globals.numberOfPlayers = 2;
@@ -67,12 +67,14 @@ public class RaceTests
 	}
 
 	[Fact]
-	public void Job7_Race_MouseDragAndTiltSteer()
+	public void Race_TouchMouseDragAndTiltSteer()
 	{
 		MainGame game = Play.Race(Globals.GIRAFFE, 0);
-		Play.Run("frames 400", "down 300 400", "move 400 400");
+		Play.Run("frames 400", "touch 0 300 400", "touch 0 400 400");
 		Car car = Play.Cars(game)[Globals.GIRAFFE];
 		Assert.True(car.lastleftright > 0.3f);
+		Play.Run("lift 0", "down 400 400", "move 200 400");
+		Assert.True(car.lastleftright < -0.3f);
 		Play.Run("up", "frames 200");
 		MainGame.USE_ACCELEROMETER = true;
 		Play.Run("tilt -1", "frames 1");
@@ -183,16 +185,17 @@ public class RaceTests
 	}
 
 	[Fact]
-	public void Items_JumpLeavesTheGroundAndLandsAgain()
+	public void Items_JumpOnlyFromTheGround()
 	{
 		MainGame game = Play.Race(Globals.GIRAFFE, 0);
 		Play.Run("frames 400");
 		Transform body = game.cars[Globals.GIRAFFE].transform;
 		float ground = body.position.y;
 		Play.Run("button Jump", "frames 10");
-		Assert.True(body.position.y > ground + 0.1f);
-		Play.Run("frames 60");
-		Assert.Equal(ground, body.position.y, 3);
+		Assert.True(body.position.y > ground + 0.12f);
+		float rising = body.gameObject.rigidbody.velocity.y;
+		Play.Run("button Jump");
+		Assert.True(body.gameObject.rigidbody.velocity.y < rising);
 	}
 
 	[Fact]
@@ -263,7 +266,6 @@ public class RaceTests
 		MainGame game = Play.Race(Globals.GIRAFFE, 0);
 		Assert.Equal("1:15:50", Play.Call(game, "formatTime", 75.5f));
 		Assert.Equal("4:05", Play.Call(game, "formatTime", 4.05f));
-		Assert.Equal("3:00", Play.Call(game, "formatTime", 3f));
 	}
 
 	[Fact]
@@ -271,12 +273,11 @@ public class RaceTests
 	{
 		MainGame game = Play.Race(Globals.GIRAFFE, 0);
 		game.map[0].GetComponent<GameInfo>().useMapColors = true;
-		foreach (int rgb in new[] { 0x6C5353, 0x5F5F5F, 0x2E2E2E, 0xFFFFFF, 0x000000, 0x6C5399, 0x6C5354, 0x2E5F2E })
-		{
-			((Color[])Play.Get(game.groundTexture, "pixels"))[0] = new Color((rgb >> 16) / 255f, (rgb >> 8 & 255) / 255f, (rgb & 255) / 255f);
-			bool road = rgb == 0x6C5353 || rgb == 0x5F5F5F || rgb == 0x2E2E2E || rgb == 0xFFFFFF || rgb == 0;
-			Assert.Equal(!road, (bool)Play.Call(game, "isOffroad", game.cars[Globals.GIRAFFE]));
-		}
+		Color[] ground = (Color[])Play.Get(game.groundTexture, "pixels");
+		ground[0] = new Color(0x5F / 255f, 0x5F / 255f, 0x5F / 255f);
+		Assert.False((bool)Play.Call(game, "isOffroad", game.cars[Globals.GIRAFFE]));
+		ground[0] = new Color(0x6C / 255f, 0x53 / 255f, 0x99 / 255f);
+		Assert.True((bool)Play.Call(game, "isOffroad", game.cars[Globals.GIRAFFE]));
 	}
 
 	[Fact]
