@@ -26,14 +26,13 @@ namespace UnityEngine
 		public static int touchCount { get { return touches.Length; } }
 
 		public static float GetAxis(string name) { return axes.TryGetValue(name, out float v) ? v : 0; }
-		public static bool GetButton(string name) { return held.Contains(name); }
 		/// <summary>True only in the frame where the press began.</summary>
 		public static bool GetButtonDown(string name) { return down.Contains(name); }
 		/// <summary>True only in the frame where the press ended.</summary>
 		public static bool GetButtonUp(string name) { return up.Contains(name); }
 		public static bool GetKeyDown(KeyCode key) { return keysDown.Contains(key); }
 		public static bool GetKeyUp(KeyCode key) { return keysUp.Contains(key); }
-		public static bool GetMouseButton(int button) { return button == 0 && GetButton("Click"); }
+		public static bool GetMouseButton(int button) { return button == 0 && held.Contains("Click"); }
 		public static bool GetMouseButtonDown(int button) { return button == 0 && GetButtonDown("Click"); }
 
 		// The host's side.
