@@ -75,7 +75,7 @@ public GameObject background;
 public GameObject background2;
 
 float flipped=1.0f;
-	public static SPLITSCREEN splitScreen=SPLITSCREEN.SIDE_BY_SIDE;
+	public static SPLITSCREEN splitScreen=SPLITSCREEN.NONE;
 	
 public GameObject speedhand;
 	float mapscale=1.0f;
