@@ -111,12 +111,14 @@ public class MenuTests
 	[Fact]
 	public void OnlineMenu_AfterJoiningASinglePlayerGameRaces()
 	{
+		Play.Declared(typeof(MainGame));
 		Play.Start();
 		MasterServer.RegisterHost(ConnectLAN.GAME_NAME, "Their room", "Public Room");
 		Play.Run("key C", "gui world", "frames 60", "gui JOIN", "key Escape", "gui flag", "frames 1", "button Fire2", "frames 2", "button Fire2");
 		Assert.Equal("MainGame", Play.Loaded);
 		Play.Run("axis Vertical 1", "frames 500");
 		Assert.Matches("^[1-9][0-9]*km/h$", Play.Text("speedText"));
+		Assert.Null(GameObject.Find("speedText_2"));
 	}
 
 	[Fact]

@@ -3,6 +3,7 @@
 using System;
 using System.IO;
 using System.Reflection;
+using System.Runtime.Loader;
 using UnityEngine;
 using Xunit;
 
@@ -54,6 +55,20 @@ static class Play
 		for (int i = 0; i < 6; i++) Globals.animalToPlayer[i] = i == animal ? 0 : -1;
 		Start("MainGame");
 		return MainGame.instance;
+	}
+
+	/// <summary>Puts a script's plain static fields back to the values it declares, read from a fresh load of the game.</summary>
+	public static void Declared(Type type)
+	{
+		AssemblyLoadContext context = new AssemblyLoadContext(null, true);
+		Type fresh = context.LoadFromAssemblyPath(type.Assembly.Location).GetType(type.FullName);
+		foreach (FieldInfo field in type.GetFields(BindingFlags.Public | BindingFlags.NonPublic | BindingFlags.Static))
+		{
+			object value = fresh.GetField(field.Name, Any).GetValue(null);
+			if (field.FieldType.IsEnum) field.SetValue(null, Enum.ToObject(field.FieldType, value));
+			else if (field.FieldType.IsPrimitive) field.SetValue(null, value);
+		}
+		context.Unload();
 	}
 
 	public static string Run(params string[] commands)
