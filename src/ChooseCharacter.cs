@@ -268,8 +268,8 @@ public class ChooseCharacter : MonoBehaviour {
 				}
 				if (box1.Contains(mouse))
 				{
-					if (mouse.x/Screen.width<threshold1) Left();
-					else if (mouse.x/Screen.width>threshold2) Right();
+					if ((mouse.x-box1.x)/box1.width<threshold1) Left();
+					else if ((mouse.x-box1.x)/box1.width>threshold2) Right();
 					else 
 					{
 						Selected();
@@ -283,8 +283,8 @@ public class ChooseCharacter : MonoBehaviour {
 						// view map to the same sides as an upright one.
 						mouse=new Vector3(2*box2.x+box2.width-mouse.x, 2*box2.y+box2.height-mouse.y);	
 					}
-					if (mouse.x/Screen.width<threshold1) Left2();
-					else if (mouse.x/Screen.width>threshold2) Right2();
+					if ((mouse.x-box2.x)/box2.width<threshold1) Left2();
+					else if ((mouse.x-box2.x)/box2.width>threshold2) Right2();
 					else 
 					{
 						Selected2();

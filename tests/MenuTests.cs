@@ -167,6 +167,18 @@ public class MenuTests
 		Assert.Equal("TitleScreen", Play.Loaded);
 		Play.Run("frames 1", "click 512 460", "frames 1", "click 512 400");
 		Assert.Equal("ChooseRace", Play.Loaded);
+		Play.Start();
+		Globals.playersOnDevice = Globals.numberOfPlayers = 2;
+		MainGame.splitScreen = MainGame.SPLITSCREEN.SIDE_BY_SIDE;
+		Application.LoadLevel("ChooseCharacter");
+		Play.Run("frames 2");
+		choose = Chooser();
+		first = (int)Play.Get(choose, "currentCharacter");
+		int second = (int)Play.Get(choose, "currentCharacter2");
+		Play.Run("click 460 400", "click 563 400");
+		MainGame.splitScreen = MainGame.SPLITSCREEN.NONE;
+		Assert.Equal((first + 1) % 6, (int)Play.Get(choose, "currentCharacter"));
+		Assert.Equal((second + 5) % 6, (int)Play.Get(choose, "currentCharacter2"));
 	}
 
 	[Fact]
