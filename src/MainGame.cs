@@ -1165,9 +1165,10 @@ if(YOUR_CAR2>=0){
 
 	}
 	// Modes move on only after their time runs out: INTRO to COUNTDOWN to RACE, and RUNNERS_UP to
-	// END to the next race. The race clock starts at the moment COUNTDOWN gives way to RACE.
+	// END to the next race, which only the host or a single device starts; a client waits for it.
+	// The race clock starts at the moment COUNTDOWN gives way to RACE.
 	if(timeOfMode!=0&&Time.time-startTimeOfMode>timeOfMode){
-		if(mode==MODE.END){ // summary is over
+		if(mode==MODE.END&&!isClient){ // summary is over
 			GotoNextLevel();
 		}else if(mode==MODE.COUNTDOWN){
 				// Only this change is set locally without SetMode, so it is not sent to the other

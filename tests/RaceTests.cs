@@ -40,7 +40,11 @@ public class RaceTests
 		Play.Run("frames 1700");
 		Assert.Equal("Winner!", Play.Text("WinText"));
 		Assert.Equal("END", Mode(game));
+		MainGame.isClient = true;
 		Play.Run("frames 400");
+		Assert.Equal("MainGame", Play.Loaded);
+		MainGame.isClient = false;
+		Play.Run("frames 1");
 		Assert.Equal("Podium", Play.Loaded);
 		Assert.Equal(Globals.HIPPO, Globals.scoreOrder[0].carNumber);
 		for (int i = 1; i < 6; i++) Assert.True(Globals.scoreOrder[i - 1].score >= Globals.scoreOrder[i].score);
