@@ -48,9 +48,11 @@ public class Podium : MonoBehaviour {
 		for (int i = 0; i < 6; ++i) {
 			int carNum = Globals.scoreOrder[i].carNumber;
 			
-			// Set Country Flag
-			GameObject.Find("icon" + carNum).transform.localPosition = new Vector3(-7.7f,13-2*i,0);
-			GameObject.Find("icon" + carNum).transform.localScale = Vector3.one * 1.8f;
+			// Set Country Flag; an empty slot (negative car number) has none
+			if (carNum >= 0){
+				GameObject.Find("icon" + carNum).transform.localPosition = new Vector3(-7.7f,13-2*i,0);
+				GameObject.Find("icon" + carNum).transform.localScale = Vector3.one * 1.8f;
+			}
 			
 			// Set Name on Score
 			GameObject.Find("PlayerInfo" + (i+1)).transform.localPosition = new Vector3(-6,13-2*i,5);

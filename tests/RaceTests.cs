@@ -304,5 +304,8 @@ public class RaceTests
 		Assert.True(podium.scoresWindow.transform.position.y < -100);
 		Play.Run("click 76 76");
 		Assert.Equal("ChooseRace", Play.Loaded);
+		Globals.scoreOrder[5] = new ScoreOrder(0, -1);
+		Play.Start("Podium");
+		Assert.Equal(new Vector3(-6, 3, 5), GameObject.Find("PlayerInfo6").transform.localPosition);
 	}
 }
