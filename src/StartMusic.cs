@@ -10,14 +10,18 @@ public class StartMusic : MonoBehaviour {
 		{
 			GameObject MusicPlayer;
 			MusicPlayer = (GameObject)Instantiate(MusicBox);
+			MusicPlayer.name = "MusicBox";
 			
 			(MusicPlayer.audio as AudioSource).Play();
-			DontDestroyOnLoad(MusicBox);
+			DontDestroyOnLoad(MusicPlayer);
 		}
 	}
+	/// <summary>
+	/// Stops the playing music by removing it, so the next visit to this scene starts it again.
+	/// </summary>
 	public void StopMusic()
 	{
-		(MusicBox.audio as AudioSource).Stop();
+		Destroy(GameObject.Find("MusicBox"));
 	}
 	
 	// Update is called once per frame

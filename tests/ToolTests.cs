@@ -113,14 +113,13 @@ public class ToolTests
 	public void Effects_MusicStartsOnceAndThePodiumLightsCycle()
 	{
 		Play.Start("ChooseRace");
-		Assert.Single(Host.SceneObjects().FindAll(go => go.name == "MusicBox(Clone)"));
-		GameObject playing = new GameObject("MusicBox");
-		Object.DontDestroyOnLoad(playing);
-		Application.LoadLevel("ChooseRace");
-		Play.Run("frames 2");
+		GameObject playing = GameObject.Find("MusicBox");
+		Play.Run("click 115 652", "frames 2", "click 512 460", "frames 2");
 		Assert.Equal("ChooseRace", Play.Loaded);
-		Object.Destroy(playing);
-		Assert.Empty(Host.SceneObjects().FindAll(go => go.name == "MusicBox(Clone)"));
+		Assert.Equal(new[] { playing }, Host.SceneObjects().FindAll(go => go.name.StartsWith("MusicBox")));
+		Play.Run("frames 150", "click 512 460");
+		Assert.Equal("MainGame", Play.Loaded);
+		Assert.Null(GameObject.Find("MusicBox"));
 		Play.Start("Podium");
 		Material lights = GameObject.Find("Podium Lights").renderer.material;
 		Color before = lights.color;

@@ -37,12 +37,12 @@ namespace UnityEngine
 			Build(name, false);
 		}
 
-		/// <summary>The scenes that still hold objects, in the order they were loaded.</summary>
+		/// <summary>The scenes that still hold objects, in the order they were loaded; objects kept over loads are apart.</summary>
 		public static List<string> LoadedScenes()
 		{
 			List<string> names = new List<string>();
 			foreach (GameObject go in objects)
-				if (InScene(go) && go.transform.parent == null && !names.Contains(go.scene)) names.Add(go.scene);
+				if (InScene(go) && go.transform.parent == null && !go.persistent && !names.Contains(go.scene)) names.Add(go.scene);
 			return names;
 		}
 
