@@ -158,8 +158,11 @@ public class MeshOnBezier : MonoBehaviour {
 		}
 		
 		if (combineMeshes){
+			// The last build's mesh and this build's pieces are spent once combined.
+			DestroyImmediate(gameObject.GetComponent<MeshFilter>().sharedMesh);
 			gameObject.GetComponent<MeshFilter>().mesh = new Mesh();
 			gameObject.GetComponent<MeshFilter>().mesh.CombineMeshes(arr,true, true);
+			foreach (CombineInstance piece in arr) DestroyImmediate(piece.mesh);
 			
 			// Merges vertices with equal position and UV; the 0.001 threshold is not used by
 			// AutoWeld.

@@ -147,6 +147,7 @@ public class ToolTests
 		GameObject kart = Globals.GetChild(game.cars[Globals.HIPPO], "gokart");
 		Assert.Equal(kart.GetComponent<SetMaterialColor>().color, kart.renderer.sharedMaterial.color);
 		Assert.NotSame(built, road.GetComponent<MeshFilter>().mesh);
+		Assert.True(built == null, "the last build's mesh is left behind");
 		Assert.Equal(18, road.GetComponent<MeshFilter>().mesh.vertices.Length);
 	}
 }

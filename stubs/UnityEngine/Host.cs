@@ -256,8 +256,10 @@ namespace UnityEngine
 			if (go != null && !toDestroy.Contains(go)) toDestroy.Add(go);
 		}
 
+		/// <summary>A game object goes with its children; a mesh only counts as destroyed.</summary>
 		internal static void DestroyNow(Object obj)
 		{
+			if (obj is Mesh) obj.destroyed = true;
 			GameObject go = obj as GameObject;
 			if (go == null) return;
 			foreach (Transform child in go.transform.children.ToArray()) DestroyNow(child.gameObject);
