@@ -39,13 +39,14 @@ public class CustomButton1 : MonoBehaviour {
 			}
 		}
 		if(Input.GetButtonUp ("Click")){
+				// A release anywhere restores the size, also one off the button.
+				ClickUp();
 				Ray ray = guiCamera.ScreenPointToRay (Input.mousePosition);
 				RaycastHit hit;
 				bool aggresive=false;
 				if (Physics.Raycast (ray, out hit)) {
 					
 					GameObject go=hit.collider.gameObject;
-					// Release only restores the size when it happens over the same object.
 					if(go.name==name){
 						ClickUp();
 					}

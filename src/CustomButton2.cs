@@ -28,9 +28,9 @@ public class CustomButton2 : MonoBehaviour {
 			Ray ray = guiCamera.ScreenPointToRay (Input.mousePosition);
 			RaycastHit hit;
 			bool aggresive=false;
-			if (Physics.Raycast (ray, out hit)) {
+			// A collider with no parent is not part of a button.
+			if (Physics.Raycast (ray, out hit) && hit.collider.transform.parent!=null) {
 				
-				// Throws if the hit collider has no parent.
 				GameObject go=hit.collider.gameObject.transform.parent.gameObject;
 				Debug.Log(go.name+" == "+name);
 				if(go.name==name){
@@ -39,10 +39,12 @@ public class CustomButton2 : MonoBehaviour {
 			}
 		}
 		if(Input.GetButtonUp ("Click")){
+			// A release anywhere restores the size, also one off the button.
+			ClickUp();
 			Ray ray = guiCamera.ScreenPointToRay (Input.mousePosition);
 			RaycastHit hit;
 			bool aggresive=false;
-			if (Physics.Raycast (ray, out hit)) {
+			if (Physics.Raycast (ray, out hit) && hit.collider.transform.parent!=null) {
 				
 				GameObject go=hit.collider.gameObject.transform.parent.gameObject;
 				if(go.name==name){
