@@ -479,8 +479,8 @@ public class ChooseCharacter : MonoBehaviour {
 		if (animalNumber<0 || animalNumber>=Globals.animalToPlayer.Length) return;
 		if (playerNumber<0 || playerNumber>=Globals.playerToAnimal.Length) return;
 		// First request wins; the host alone writes animalToPlayer here, so two players asking for
-		// the same animal cannot both get it.
-		if (Globals.animalToPlayer[animalNumber] == -1)
+		// the same animal cannot both get it, and a player who already holds one gets no second.
+		if (Globals.animalToPlayer[animalNumber] == -1 && System.Array.IndexOf(Globals.animalToPlayer, playerNumber) == -1)
 		{
 			Globals.animalToPlayer[animalNumber]=playerNumber;
 			Debug.Log("Animal "+animalNumber+" is free");
