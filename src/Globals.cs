@@ -229,6 +229,7 @@ public class Globals : MonoBehaviour {
 		for (int i = 0; i < Globals.scores.Count; ++i)
 		{
 			PlayerPrefs.SetInt("score"+i, Globals.scores[i]);
+			PlayerPrefs.SetString("name"+i, Globals.names[i]);
 		}
 	}
 	
@@ -241,6 +242,8 @@ public class Globals : MonoBehaviour {
 		{
 			if (PlayerPrefs.HasKey("score"+i))
 				Globals.scores[i] = PlayerPrefs.GetInt("score"+i);
+			if (PlayerPrefs.HasKey("name"+i))
+				Globals.names[i] = PlayerPrefs.GetString("name"+i);
 		}
 	}
 	

@@ -21,7 +21,7 @@ namespace UnityEngine
 	/// <summary>Kept in one file: PLAYERPREFS_FILE, or .playerprefs in the user's folder.</summary>
 	public static class PlayerPrefs
 	{
-		static Dictionary<string, int> values;
+		static Dictionary<string, string> values;
 
 		static string FilePath
 		{
@@ -32,18 +32,18 @@ namespace UnityEngine
 			}
 		}
 
-		static Dictionary<string, int> Values
+		static Dictionary<string, string> Values
 		{
 			get
 			{
 				if (values == null)
 				{
-					values = new Dictionary<string, int>();
+					values = new Dictionary<string, string>();
 					if (File.Exists(FilePath))
 						foreach (string line in File.ReadAllLines(FilePath))
 						{
-							int eq = line.LastIndexOf('=');
-							if (eq > 0) values[line.Substring(0, eq)] = int.Parse(line.Substring(eq + 1));
+							int eq = line.IndexOf('=');
+							if (eq > 0) values[line.Substring(0, eq)] = line.Substring(eq + 1);
 						}
 				}
 				return values;
@@ -53,12 +53,14 @@ namespace UnityEngine
 		static void Save()
 		{
 			List<string> lines = new List<string>();
-			foreach (KeyValuePair<string, int> kv in Values) lines.Add(kv.Key + "=" + kv.Value);
+			foreach (KeyValuePair<string, string> kv in Values) lines.Add(kv.Key + "=" + kv.Value);
 			File.WriteAllLines(FilePath, lines);
 		}
 
-		public static void SetInt(string key, int value) { Values[key] = value; Save(); }
-		public static int GetInt(string key) { return Values.TryGetValue(key, out int v) ? v : 0; }
+		public static void SetInt(string key, int value) { SetString(key, value.ToString()); }
+		public static int GetInt(string key) { return Values.TryGetValue(key, out string v) && int.TryParse(v, out int n) ? n : 0; }
+		public static void SetString(string key, string value) { Values[key] = value; Save(); }
+		public static string GetString(string key) { return Values.TryGetValue(key, out string v) ? v : ""; }
 		public static bool HasKey(string key) { return Values.ContainsKey(key); }
 		public static void DeleteAll() { Values.Clear(); Save(); }
 	}
