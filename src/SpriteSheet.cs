@@ -32,6 +32,6 @@ public class SpriteSheet : MonoBehaviour {
 		// (0.4, 1-0.2-0.2) = (0.4, 0.6).
 		Vector2 newOffset = new Vector2(ux * size.x, 1.0f - size.y - vy * size.y);
 		renderer.material.SetTextureOffset ("_MainTex", newOffset);
-		renderer.material.SetTextureScale ("_MainText", size);
+		renderer.material.SetTextureScale ("_MainTex", size);
 	}
 }
