@@ -11,10 +11,11 @@ public class SetMaterialColor : MonoBehaviour {
 		
 	}
 
+	Material tempMat;
 	void  OnDrawGizmos () {
-		// Copies the material so editing the colour in the editor does not change the shared asset
-		// for other objects.
-		Material tempMat = new Material(renderer.sharedMaterial);
+		// Copies the material once so editing the colour in the editor does not change the shared
+		// asset for other objects; later draws reuse the copy.
+		if (renderer.sharedMaterial != tempMat) tempMat = new Material(renderer.sharedMaterial);
 		
 		tempMat.color = color;
 		

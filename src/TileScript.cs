@@ -9,12 +9,13 @@ public class TileScript : MonoBehaviour {
 		
 	}
 
+Material mat;
 /// <summary>
 /// Runs in the editor whenever gizmos draw, snapping the tile's scale and position to a grid of W.
 /// </summary>
 void OnDrawGizmos() {
-		// give each instance of this material a new texture scale
-		Material mat = new Material (this.renderer.sharedMaterial);
+		// give each instance of this material a new texture scale, on a copy made once
+		if (renderer.sharedMaterial != mat) mat = new Material (this.renderer.sharedMaterial);
 		renderer.sharedMaterial = null;
 		mat.mainTextureScale = new Vector2 (this.transform.localScale.x*SX, 1);
 		renderer.sharedMaterial = mat;	
