@@ -1,4 +1,4 @@
-// Job 13: localization, high scores and the helpers.
+// Localization, high scores and the helpers.
 using System;
 using System.Collections.Generic;
 using UnityEngine;
@@ -14,7 +14,7 @@ public class GlobalsTests
 	}
 
 	[Fact]
-	public void Job13_Globals_LocalizationFollowsTheEnvironmentAndFallsBackToTheKey()
+	public void Globals_LocalizationFollowsTheEnvironmentAndFallsBackToTheKey()
 	{
 		string before = Environment.GetEnvironmentVariable("LC_ALL");
 		try

@@ -1,4 +1,4 @@
-// Jobs 1 to 6: the title, Help, Settings, the online menu, the choice of driver and of cup.
+// The title, Help, Settings, the online menu, the choice of driver and of cup.
 using UnityEngine;
 using Xunit;
 
@@ -7,7 +7,7 @@ public class MenuTests
 	static ChooseCharacter Chooser() { return GameObject.Find("ChooseCharacter").GetComponent<ChooseCharacter>(); }
 
 	[Fact]
-	public void Job1_TitleScreen_VerticalPicksTwoPlayersAndFire2GoesToChooseCharacter()
+	public void TitleScreen_VerticalPicksTwoPlayersAndFire2GoesToChooseCharacter()
 	{
 		Play.Start();
 		Assert.Equal("Start", Play.Text("StartText"));
@@ -34,7 +34,7 @@ public class MenuTests
 	}
 
 	[Fact]
-	public void Job2_Help_ShowsBothPlayersAndOkGivesTheTitleBack()
+	public void Help_ShowsBothPlayersAndOkGivesTheTitleBack()
 	{
 		Play.Start();
 		Play.Run("click 115 76", "frames 1");
@@ -49,7 +49,7 @@ public class MenuTests
 	}
 
 	[Fact]
-	public void Job3_Settings_CheckboxTurnsTheAccelerometerOnAndOffAndEscapeCloses()
+	public void Settings_CheckboxTurnsTheAccelerometerOnAndOffAndEscapeCloses()
 	{
 		Play.Start();
 		Play.Run("click 908 76", "frames 1", "click 512 460");
@@ -62,7 +62,7 @@ public class MenuTests
 	}
 
 	[Fact]
-	public void Job4_OnlineMenu_CreateARoomAndStartItsGame()
+	public void OnlineMenu_CreateARoomAndStartItsGame()
 	{
 		Play.Start();
 		Play.Run("key C", "gui world", "type My room", "gui Create");
@@ -131,7 +131,7 @@ public class MenuTests
 	}
 
 	[Fact]
-	public void Job5_ChooseDriver_TwoPlayersTurnAndLockThenChooseRace()
+	public void ChooseDriver_TwoPlayersTurnAndLockThenChooseRace()
 	{
 		Play.Start();
 		Play.Run("click 512 345", "frames 1");
@@ -199,7 +199,7 @@ public class MenuTests
 	}
 
 	[Fact]
-	public void Job6_ChooseCup_NamesTheCupsAndFire2LoadsTheRaceWithItsMaps()
+	public void ChooseCup_NamesTheCupsAndFire2LoadsTheRaceWithItsMaps()
 	{
 		Play.Start();
 		Play.Run("click 512 460", "frames 1", "click 512 400", "frames 2");

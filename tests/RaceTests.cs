@@ -1,4 +1,4 @@
-// Jobs 7 to 9: the race, the items and the podium, and the rules they rest on.
+// The race, the items and the podium, and the rules they rest on.
 using System.Collections.Generic;
 using UnityEngine;
 using Xunit;
@@ -10,7 +10,7 @@ public class RaceTests
 	static readonly string[] Drive = { "axis Horizontal 0.3333", "axis Vertical 1" };
 
 	[Fact]
-	public void Job7_Race_IntroCountdownThenLapsByInputWithAiCarsAlong()
+	public void Race_IntroCountdownThenLapsByInputWithAiCarsAlong()
 	{
 		Play.Start();
 		Play.Run("click 512 460", "frames 1", "click 512 400", "frames 2", "click 512 460", "frames 1");
@@ -87,7 +87,7 @@ public class RaceTests
 	}
 
 	[Fact]
-	public void Job8_Items_DiamondAndQuestionMarkOnTheWay()
+	public void Items_DiamondAndQuestionMarkOnTheWay()
 	{
 		MainGame game = Play.Race(Globals.LION, 0);
 		Play.Run(Drive);
@@ -285,7 +285,7 @@ public class RaceTests
 	}
 
 	[Fact]
-	public void Job9_Podium_RanksByScoreOrderPansAndClosesItsWindow()
+	public void Podium_RanksByScoreOrderPansAndClosesItsWindow()
 	{
 		Globals.scoreOrder = new List<ScoreOrder> { new ScoreOrder(3000, Globals.HIPPO), new ScoreOrder(2000, Globals.LION), new ScoreOrder(1500, Globals.GIRAFFE),
 			new ScoreOrder(900, Globals.ZEBRA), new ScoreOrder(500, Globals.RHINO), new ScoreOrder(100, Globals.ELEPHANT) };

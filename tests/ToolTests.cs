@@ -1,4 +1,4 @@
-// Jobs 10 to 12: the track tools, the effects and the editor's gizmos.
+// The track tools, the effects and the editor's gizmos.
 using System.Collections.Generic;
 using UnityEngine;
 using Xunit;
@@ -8,7 +8,7 @@ public class ToolTests
 	static float Across(Vector3 p) { return new Vector3(p.x, 0, p.z).magnitude; }
 
 	[Fact]
-	public void Job10_TrackTools_ARoadAlongThePathItsWaypointsAndAMover()
+	public void TrackTools_ARoadAlongThePathItsWaypointsAndAMover()
 	{
 		MainGame game = Play.Race(Globals.GIRAFFE, 0);
 		GameObject road = Globals.GetChild(game.map[0], "Road");
@@ -64,7 +64,7 @@ public class ToolTests
 	}
 
 	[Fact]
-	public void Job11_Effects_DiamondsTurnBoostersRollKartsAreTintedCamerasLitAndTextsShadowed()
+	public void Effects_DiamondsTurnBoostersRollKartsAreTintedCamerasLitAndTextsShadowed()
 	{
 		MainGame game = Play.Race(Globals.GIRAFFE, 0);
 		Transform diamond = Globals.GetChild(game.map[0], "Diamond").transform;
@@ -129,7 +129,7 @@ public class ToolTests
 	}
 
 	[Fact]
-	public void Job12_Gizmos_PathLinesGroundPreviewTileSnappingAndColourPreview()
+	public void Gizmos_PathLinesGroundPreviewTileSnappingAndColourPreview()
 	{
 		MainGame game = Play.Race(Globals.GIRAFFE, 0);
 		GameInfo info = game.map[0].GetComponent<GameInfo>();
