@@ -385,9 +385,9 @@ if(carNumber>=0&&carsData[carNumber].playerNumber>=0&&!carsData[carNumber].finis
 	}else if(collect.name=="questionmark"){   // item questionmark collector
 Car.ITEMS current=carData.item;
 // Draws again until the item differs from the current one, so a question mark always changes the
-// item; Random.Range with ints excludes the upper bound, so the values are 2 to 6.
+// item; Random.Range with ints excludes the upper bound, so the values are ROCKET to SPIKES.
 while(carData.item==current){
-		carData.item=(Car.ITEMS)(Random.Range(2,6+1));  //BETWEEN 2-6
+		carData.item=(Car.ITEMS)(Random.Range((int)Car.ITEMS.ROCKET,(int)Car.ITEMS.SPIKES+1));  //BETWEEN ROCKET-SPIKES
 }
 networkView.RPC("ChangeItemIcon",RPCMode.All,carNumber,(int)carData.item);
 		NetworkDestroy(collect);
@@ -509,9 +509,9 @@ public void ChangeItemIcon(int carNumber,int item2){
 		Get2(spikeIcon).SetActiveRecursively(item==Car.ITEMS.SPIKES);
 		Get2(bubbleIcon).SetActiveRecursively(item==Car.ITEMS.BUBBLE);
 	}
-	// Items are compared here as raw numbers: 5 expands the bubble and 6 shows the spikes. The
-	// bubble animation is parked at its first frame with a speed of 0 until it is fired.
-	if(item2==5){
+	// A bubble expands and spikes show. The bubble animation is parked at its first frame with a
+	// speed of 0 until it is fired.
+	if(item==Car.ITEMS.BUBBLE){
 		GameObject bubbled=Globals.GetChild(cars[carNumber],"Bubble");
 		bubbled.SetActive(true);
 		bubbled.animation.Stop();
@@ -521,7 +521,7 @@ public void ChangeItemIcon(int carNumber,int item2){
 	
 		SetCarCenterOfMass(cars[carNumber]);
 	}
-	if(item2==6){
+	if(item==Car.ITEMS.SPIKES){
 		spikes.SetActiveRecursively(true);
 	}
 }
@@ -1320,7 +1320,7 @@ public void Pop(GameObject bubble,int carNumber){
 Debug.Log("*****POP*****");
 	networkView.RPC("Play3DSound",RPCMode.All,carNumber,"pop");
 carsData[carNumber].item=Car.ITEMS.NONE;
-networkView.RPC("ChangeItemIcon",RPCMode.All,carNumber,0);
+networkView.RPC("ChangeItemIcon",RPCMode.All,carNumber,(int)Car.ITEMS.NONE);
 }
 
 
