@@ -696,7 +696,7 @@ void MapLoaded(){
 		gameinfo.SetGroundMaterial();
 	}
 
-guideBezier=(Bezier)Globals.GetChild(thisMap,"Car Path Curve").GetComponent<Bezier>();
+guideBezier=Globals.GetChild(thisMap,"Car Path Curve").GetComponent<Bezier>();
 	if(gameinfo.mapMaterial!=null){
 		guiMap.renderer.material=gameinfo.mapMaterial;
 	}else{

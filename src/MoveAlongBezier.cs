@@ -76,7 +76,7 @@ public class MoveAlongBezier : MonoBehaviour {
 		// Bezier interpolation uses 4 points: P0 and P1, and the controls C0 and C1
 		// Similar in MeshOnBezier.cs
 		int current = (int) Mathf.Floor(time);
-		float t = (float) (time-current);
+		float t = time-current;
 		// Only for a loop does next reach 0; open paths never index past the last node because
 		// time stays below numSections.
 		int next = (current + 1)%numPoints;

@@ -12,7 +12,7 @@ public class StartMusic : MonoBehaviour {
 			MusicPlayer = (GameObject)Instantiate(MusicBox);
 			MusicPlayer.name = "MusicBox";
 			
-			(MusicPlayer.audio as AudioSource).Play();
+			MusicPlayer.audio.Play();
 			DontDestroyOnLoad(MusicPlayer);
 		}
 	}

@@ -22,8 +22,8 @@ void OnDrawGizmos() {
 	
 		// Rounds scale to the nearest multiple of W; for example, 0.2/0.078125 = 2.56, which
 		// rounds to 3 and gives 0.234375.
-		float distX = System.Convert.ToSingle(Mathf.Floor((transform.localScale.x)/W + 0.5f))*W;
-		float distZ = System.Convert.ToSingle(Mathf.Floor((transform.localScale.z)/W + 0.5f))*W;
+		float distX = Mathf.Floor((transform.localScale.x)/W + 0.5f)*W;
+		float distZ = Mathf.Floor((transform.localScale.z)/W + 0.5f)*W;
 		transform.localScale = new Vector3(distX,transform.localScale.y,distZ);
 		float m = W;
 		// Parity of the width in grid cells: odd widths get a half-cell shift so both edges land
