@@ -26,7 +26,6 @@ public class CustomButton1 : MonoBehaviour {
 			
 			Ray ray = guiCamera.ScreenPointToRay (Input.mousePosition);
 			RaycastHit hit;
-			bool aggresive=false;
 			if (Physics.Raycast (ray, out hit)) {
 			
 				GameObject go=hit.collider.gameObject;
@@ -43,7 +42,6 @@ public class CustomButton1 : MonoBehaviour {
 				ClickUp();
 				Ray ray = guiCamera.ScreenPointToRay (Input.mousePosition);
 				RaycastHit hit;
-				bool aggresive=false;
 				if (Physics.Raycast (ray, out hit)) {
 					
 					GameObject go=hit.collider.gameObject;

@@ -27,7 +27,6 @@ public class CustomButton2 : MonoBehaviour {
 			
 			Ray ray = guiCamera.ScreenPointToRay (Input.mousePosition);
 			RaycastHit hit;
-			bool aggresive=false;
 			// A collider with no parent is not part of a button.
 			if (Physics.Raycast (ray, out hit) && hit.collider.transform.parent!=null) {
 				
@@ -43,7 +42,6 @@ public class CustomButton2 : MonoBehaviour {
 			ClickUp();
 			Ray ray = guiCamera.ScreenPointToRay (Input.mousePosition);
 			RaycastHit hit;
-			bool aggresive=false;
 			if (Physics.Raycast (ray, out hit) && hit.collider.transform.parent!=null) {
 				
 				GameObject go=hit.collider.gameObject.transform.parent.gameObject;

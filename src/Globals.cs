@@ -272,8 +272,7 @@ public class Globals : MonoBehaviour {
 	
 	public static string LocalIPAddress()
 	{
-	    string ip = string.Empty;
-	    return ip;
+	    return string.Empty;
 	}
 	
 	//given a language, this function returns true for Chinese, Japanese and Korean

@@ -1570,7 +1570,6 @@ void MoveCar(int carNumber,float forward,float leftright){  // player control
 	car.rigidbody.velocity=car.rigidbody.velocity*(1-leftright*leftright*0.01f);
 	Vector3 velcy=car.rigidbody.velocity;
 	float speed=car.rigidbody.velocity.magnitude;
-	float offroadSpeed2=offRoadSpeed;
 	float topSpeed=carsData[carNumber].topSpeed;
 	if(carsData[carNumber].mode==Car.MODE.BOOST){
 		topSpeed=boostSpeed;
@@ -1585,15 +1584,14 @@ void MoveCar(int carNumber,float forward,float leftright){  // player control
 		}
 	}else{  // ISOFF ROAD
 		// Off the road a car faster than 2 loses 3% per step instead of being cut off at once.
-		if(speed>offroadSpeed2){
+		if(speed>offRoadSpeed){
 			car.rigidbody.velocity=car.rigidbody.velocity*0.97f;
 			velcy=car.rigidbody.velocity;
 		}
 		}
 	}
 	speed=car.rigidbody.velocity.magnitude;
-	float t=turn;
-	car.rigidbody.velocity=rotateAroundY(velcy,t*speed*leftright);
+	car.rigidbody.velocity=rotateAroundY(velcy,turn*speed*leftright);
 	if(carsData[carNumber].mode==Car.MODE.SPINOUT){
 		// A spinout turns the car at a rate that falls off as the square of the time left,
 		// reaching zero when the spinout ends.
@@ -1678,7 +1676,6 @@ void FindNearestWaypoint(int carNumber){
 		SetText(carNumber,lapsText,s);
 		Debug.Log("Old Lap!");
 	}
-	int pn=carsData[carNumber].playerNumber;
 	hasCarFinished(carNumber);
 
 	// The stored waypoint and the next one are updated only when the nearest one changes, so

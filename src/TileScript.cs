@@ -25,7 +25,6 @@ void OnDrawGizmos() {
 		float distX = Mathf.Floor((transform.localScale.x)/W + 0.5f)*W;
 		float distZ = Mathf.Floor((transform.localScale.z)/W + 0.5f)*W;
 		transform.localScale = new Vector3(distX,transform.localScale.y,distZ);
-		float m = W;
 		// Parity of the width in grid cells: odd widths get a half-cell shift so both edges land
 		// on grid lines.
 		int rem = System.Convert.ToInt32(Mathf.Floor((distX)/W + 0.5f ))%2;
@@ -38,8 +37,8 @@ void OnDrawGizmos() {
 		rx = rem; rz = 1;
 		}
 		else { rz=rem; rx = 1; }
-		float newPosx = Mathf.Floor(transform.localPosition.x/m)*m+ m/2* rx;
-		float newPosz = Mathf.Floor(transform.localPosition.z/m)*m+ m/2*rz;
+		float newPosx = Mathf.Floor(transform.localPosition.x/W)*W+ W/2* rx;
+		float newPosz = Mathf.Floor(transform.localPosition.z/W)*W+ W/2*rz;
 		transform.localPosition = new Vector3(newPosx, transform.localPosition.y, newPosz);	
 		
 	}
