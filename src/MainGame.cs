@@ -828,7 +828,7 @@ public void LoadLevel(string n){
 Application.LoadLevel(n);
 }
 
-void UpdateInputs2(int carNumber,string HORIZONTAL,string VERTICAL, Rect viewRect,float flip,Camera guiCam){
+void UpdateCarInputs(int carNumber,string HORIZONTAL,string VERTICAL, Rect viewRect,float flip,Camera guiCam){
 
 
 float forward=Input.GetAxis(VERTICAL);
@@ -1050,9 +1050,9 @@ if(ss==0){
 }
 
 void UpdateInputs(){
-	UpdateInputs2(YOUR_CAR,"Horizontal","Vertical",ViewRect(cam1),1,guiCamera);
+	UpdateCarInputs(YOUR_CAR,"Horizontal","Vertical",ViewRect(cam1),1,guiCamera);
 	if(YOUR_CAR2>=0){
-		UpdateInputs2(YOUR_CAR2,"Horizontal2","Vertical2",ViewRect(cam2),flipped,guiCamera2);
+		UpdateCarInputs(YOUR_CAR2,"Horizontal2","Vertical2",ViewRect(cam2),flipped,guiCamera2);
 	}
 }
 
@@ -1075,14 +1075,14 @@ public void SetPositionText(int carNumber,string s){
 }
 
 [RPC]
-public void SetSpeedometer(int carNumber,int MPH){
-	SetText(carNumber,speedText,""+MPH+KPH);
+public void SetSpeedometer(int carNumber,int speed){
+	SetText(carNumber,speedText,""+speed+KPH);
 	if(carNumber==YOUR_CAR){
 		// The needle angle is 225 degrees plus 3 degrees for each displayed unit of speed.
-		speedhand.transform.localEulerAngles=new Vector3(0,225+3*MPH,0);
+		speedhand.transform.localEulerAngles=new Vector3(0,225+3*speed,0);
 	}
 	if(carNumber==YOUR_CAR2){
-		Get2(speedhand).transform.localEulerAngles=new Vector3(0,225+3*MPH,0);
+		Get2(speedhand).transform.localEulerAngles=new Vector3(0,225+3*speed,0);
 	}
 }
 void Update(){
@@ -1149,10 +1149,10 @@ for(int i=0;i<6;i++){
 	// The cross product with up keeps only the horizontal speed, and the reading is that speed
 	// times 10, rounded; for example 4.26 units per second reads 43.
 	Vector3 v=Vector3.Cross(cars[i].rigidbody.velocity,Vector3.up);
-	int mph=(int)(Mathf.Floor(v.magnitude*10+0.5f)/1.0f)*1;
+	int speed=(int)(Mathf.Floor(v.magnitude*10+0.5f)/1.0f)*1;
 
 	int order=GetOrder(i);
-networkView.RPC("SetSpeedometer",RPCMode.All,i,mph);
+networkView.RPC("SetSpeedometer",RPCMode.All,i,speed);
 networkView.RPC("SetPositionText",RPCMode.All,i,orderText[order]);
 }
 MoveBackgroundToAngle(background,carsData[YOUR_CAR].camera.transform.eulerAngles.y);
@@ -1299,12 +1299,12 @@ void Fire(int carNumber){
 			carsData[carNumber].timeOfLastWeapon=Time.time; // time of last weapon
 			carsData[carNumber].timeUntilNext=2.0f;
 		}else if(carData.item==Car.ITEMS.HAMMER){
-			int noPlayerNumber=FindNearestPlayerTo(carNumber);
+			int nearestPlayer=FindNearestPlayerTo(carNumber);
 			int Rot=0;
 			
 			// The hammer is turned 180 degrees when the nearest other car lies on the right-hand
 			// side of the firing car.
-			if(Vector3.Dot(cars[carNumber].transform.right,cars[carNumber].transform.position-cars[noPlayerNumber].transform.position)<=0){
+			if(Vector3.Dot(cars[carNumber].transform.right,cars[carNumber].transform.position-cars[nearestPlayer].transform.position)<=0){
 				Rot=180;
 			}
 			networkView.RPC("StartHammer",RPCMode.All,carNumber,Rot);
@@ -1651,11 +1651,11 @@ void FindNearestWaypoint(int carNumber){
 		// added Count so the index never goes negative; Pdiff records which signed step won, and
 		// that step is what the lap logic below reads.
 		int P=(nearestWP+i+waypoints.Count)%waypoints.Count;
-		float splot=(car.transform.position-waypoints[P]).magnitude;
-		if(splot<dist){
+		float d=(car.transform.position-waypoints[P]).magnitude;
+		if(d<dist){
 			nearWP=P;
 			Pdiff=i;
-			dist=splot;
+			dist=d;
 		}
 	}
 	// Crossing the end of the waypoint list forwards (for example nearest 58 of 60 plus a step of

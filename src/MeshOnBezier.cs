@@ -59,17 +59,17 @@ public class MeshOnBezier : MonoBehaviour {
 			}
 		}
 
-		int numNodes;
+		int numSections;
 		// An open curve with N nodes has N-1 segments; a loop adds the closing segment from the
 		// last node back to the first.
-		numNodes = controlPoints.Count + (bezier.loop ? 0 : -1);
+		numSections = controlPoints.Count + (bezier.loop ? 0 : -1);
 
-		CombineInstance[] arr = new CombineInstance[numNodes];
+		CombineInstance[] arr = new CombineInstance[numSections];
 
 		Mesh pieceMesh = roadPiece.GetComponent<MeshFilter>().sharedMesh;
 
 		// foreach road piece, add new mesh to the array arr
-		for (int k = 0; k < numNodes; k++){
+		for (int k = 0; k < numSections; k++){
 			
 			Vector2[] uvs = pieceMesh.uv;
 			Vector3[] vertices = pieceMesh.vertices;
